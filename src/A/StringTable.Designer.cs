@@ -15,7 +15,7 @@ namespace A
 				byte[] bytes = System.Convert.FromBase64String("VmlydHVhbEtleWJvYXJkQ3JlYXRvciQ=");
 				string text = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 				Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(text);
-				Data = ResourceDecoder.Decode(97L, manifestResourceStream);
+				Data = ResourceDecryptor.Decrypt(97L, manifestResourceStream);
 			}
 		}
 

@@ -136,9 +136,9 @@ namespace VirtualKeyboard
 				_character = value;
 				// Each setter raises the same three notifications, keeping the derived case
 				// properties in step.
-				NotifyPropertyChanged(A.StringTable.Get(43));
-				NotifyPropertyChanged(A.StringTable.Get(62));
-				NotifyPropertyChanged(A.StringTable.Get(81));
+				RaisePropertyChanged(A.StringTable.Get(43));
+				RaisePropertyChanged(A.StringTable.Get(62));
+				RaisePropertyChanged(A.StringTable.Get(81));
 			}
 		}
 
@@ -151,9 +151,9 @@ namespace VirtualKeyboard
 			set
 			{
 				_smallLetter = value;
-				NotifyPropertyChanged(A.StringTable.Get(43));
-				NotifyPropertyChanged(A.StringTable.Get(62));
-				NotifyPropertyChanged(A.StringTable.Get(81));
+				RaisePropertyChanged(A.StringTable.Get(43));
+				RaisePropertyChanged(A.StringTable.Get(62));
+				RaisePropertyChanged(A.StringTable.Get(81));
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace VirtualKeyboard
 			set
 			{
 				_repeat = value;
-				NotifyPropertyChanged(A.StringTable.Get(100));
+				RaisePropertyChanged(A.StringTable.Get(100));
 			}
 		}
 
@@ -216,6 +216,7 @@ namespace VirtualKeyboard
 
 		public override void Send(bool canUnlockSpecialKey)
 		{
+			SendCharacter(_character, _repeat, canUnlockSpecialKey);
 		}
 	}
 

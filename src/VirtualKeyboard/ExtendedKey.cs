@@ -20,7 +20,7 @@ namespace VirtualKeyboard
             set
             {
                 keys = value;
-                OnPropertyChanged(A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1067));
+                RaisePropertyChanged(A.StringTable.Get(1067));
                 StringBuilder stringBuilder = new StringBuilder();
                 foreach (Key key in keys)
                 {
@@ -40,7 +40,7 @@ namespace VirtualKeyboard
         /// </summary>
         public override void Send(bool canUnlockSpecialKey)
         {
-            WindowsAPI.c1fb31776e78f69b02adb70643a6b2dd3();
+            WindowsAPI.UnLockSpecialKey();
             foreach (Key key in Keys)
             {
                 key.Send(canUnlockSpecialKey);

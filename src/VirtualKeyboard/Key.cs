@@ -802,6 +802,22 @@ namespace VirtualKeyboard
         }
 
         /// <summary>
+        /// Types the character repeat times, then releases the held modifiers when asked, as
+        /// RegularKey does with its text.
+        /// </summary>
+        protected static void SendCharacter(char character, int repeat, bool canUnlockSpecialKey)
+        {
+            for (int i = 0; i < repeat; i++)
+            {
+                WindowsAPI.START(character.ToString());
+            }
+            if (canUnlockSpecialKey)
+            {
+                WindowsAPI.UnLockSpecialKey();
+            }
+        }
+
+        /// <summary>
         /// 表示を更新する
         /// </summary>
         /// <param name="keyboard"></param>

@@ -18,57 +18,57 @@ namespace VirtualKeyboard
             set
             {
                 virtualKey = value;
-                OnPropertyChanged(A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(998));
-                A.ca0acd94b9777fab9b6fdee0365a2b347 keyInfo = WindowsAPI.cece23dc944e557f89994e6325d666942((byte)virtualKey);
+                RaisePropertyChanged(A.StringTable.Get(998));
+                User32.KeyActionReturn keyInfo = WindowsAPI.GetKeyActionSTR((byte)virtualKey);
                 // The codes listed here get fixed label text for NumCase. Every other code uses
                 // the label from keyInfo.
                 if (virtualKey.Equals(46))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1019);
+                    NumCase = A.StringTable.Get(1019);
                 }
                 else if (virtualKey.Equals(35))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1022);
+                    NumCase = A.StringTable.Get(1022);
                 }
                 else if (virtualKey.Equals(36))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1025);
+                    NumCase = A.StringTable.Get(1025);
                 }
                 else if (virtualKey.Equals(45))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1028);
+                    NumCase = A.StringTable.Get(1028);
                 }
                 else if (virtualKey.Equals(40))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1031);
+                    NumCase = A.StringTable.Get(1031);
                 }
                 else if (virtualKey.Equals(37))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1034);
+                    NumCase = A.StringTable.Get(1034);
                 }
                 else if (virtualKey.Equals(39))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1037);
+                    NumCase = A.StringTable.Get(1037);
                 }
                 else if (virtualKey.Equals(38))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1040);
+                    NumCase = A.StringTable.Get(1040);
                 }
                 else if (virtualKey.Equals(34))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1043);
+                    NumCase = A.StringTable.Get(1043);
                 }
                 else if (virtualKey.Equals(33))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1046);
+                    NumCase = A.StringTable.Get(1046);
                 }
                 else if (virtualKey.Equals(101))
                 {
-                    NumCase = A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1049);
+                    NumCase = A.StringTable.Get(1049);
                 }
                 else
                 {
-                    NumCase = keyInfo.cbdefbe623567657e4482d58be8e0cfc7;
+                    NumCase = keyInfo.LowerCase;
                 }
             }
         }
@@ -82,7 +82,7 @@ namespace VirtualKeyboard
             set
             {
                 numCase = value;
-                OnPropertyChanged(A.c63b042116141da0bc35ade51e06a9e04.cc30625baaa3b58d0b1583c778e08aba7(1052));
+                RaisePropertyChanged(A.StringTable.Get(1052));
             }
         }
 
@@ -128,7 +128,7 @@ namespace VirtualKeyboard
         public override void Send(bool canUnlockSpecialKey)
         {
             byte b = (byte)virtualKey;
-            if (WindowsAPI.cf8c74a6979728a02b9f0db0c738417ab(144))
+            if (WindowsAPI.IsLocked(144))
             {
                 if (virtualKey.Equals(46))
                 {
@@ -171,7 +171,7 @@ namespace VirtualKeyboard
                     b = 105;
                 }
             }
-            WindowsAPI.c0ae62db5aca97b00c30b0418c614fd2c(b);
+            WindowsAPI.START(b);
         }
 
         public override object Clone()

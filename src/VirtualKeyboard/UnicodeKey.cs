@@ -38,9 +38,9 @@ namespace VirtualKeyboard
                 m_Character = value;
                 // LowerCase and UpperCase derive from Character, so their notifications are raised
                 // here too.
-                OnPropertyChanged("Character");
-                OnPropertyChanged("LowerCase");
-                OnPropertyChanged("UpperCase"); 
+                RaisePropertyChanged("Character");
+                RaisePropertyChanged("LowerCase");
+                RaisePropertyChanged("UpperCase"); 
             }
         }
 
@@ -63,8 +63,13 @@ namespace VirtualKeyboard
             set 
             { 
                 m_Repeat = value; 
-                OnPropertyChanged("Repeat");   
+                RaisePropertyChanged("Repeat");   
             }
+        }
+
+        public override void Send(bool canUnlockSpecialKey)
+        {
+            SendCharacter(m_Character, m_Repeat, canUnlockSpecialKey);
         }
 
         public override object Clone()

@@ -27,7 +27,7 @@ namespace VirtualKeyboardCreator.Model
                 // The sequence is stored as given and raises the change even when the same
                 // instance is set again.
                 keys = value;
-                RaisePropertyChanged("Keys");
+                OnPropertyChanged("Keys");
             }
         }
 
@@ -40,7 +40,7 @@ namespace VirtualKeyboardCreator.Model
             set
             {
                 header = value;
-                RaisePropertyChanged("Header");
+                OnPropertyChanged("Header");
             }
         }
     }
