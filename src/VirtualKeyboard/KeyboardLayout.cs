@@ -195,9 +195,7 @@ namespace VirtualKeyboard
         {
             // Create basic layout
             long keyboardLayoutId = (WindowsAPI.GetKeyboardLayout()).ToInt64();
-            // The given name is embedded again inside the "kblayout_{0}.xml" pattern. If no
-            // resource has the resulting name, the stream is null.
-            Stream baseStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(string.Format("VirtualKeyboard.kblayout_{0}.xml", fileName));
+            Stream baseStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(fileName);
             Stream extStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VirtualKeyboard.kblayout_function_keys.xml");
             KeyboardLayout layout = Serializer.Load(baseStream);
 
