@@ -116,6 +116,8 @@ namespace VirtualKeyboardCreator.View
         /// </summary>
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e) {
             base.OnPreviewMouseDown(e);
+            // Takes the keyboard focus, so the arrow keys and Delete reach OnPreviewKeyDown.
+            Focus();
 
             resizing = e.OriginalSource is Ellipse;
 
