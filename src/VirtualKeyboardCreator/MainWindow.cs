@@ -153,8 +153,12 @@ const LAYOUT layout = {
 
         private void languages_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Tool palette is rebuilt before the layout switches language so both reflect the
-            // newly selected input language.
+            // The picked language is switched to first; the tool palette is then rebuilt before the
+            // layout switches language so both reflect the newly selected input language.
+            if (this.languages.SelectedItem is long id)
+            {
+                WindowsAPI.ChangeLanguage(id);
+            }
             this.model.KeyTools = new KeyToolsViewModel();
             this.model.Layout.ChangeLayoutLanguage();
         }
@@ -257,12 +261,12 @@ const LAYOUT layout = {
         }
 
         /// <summary>
-        /// Returns the per-user vkc folder under application data, creating it if needed and
-        /// deleting every file already in it.
+        /// Returns the folder the VirtualKeyboard reads its layouts from (VirtualKeyboard\Layouts
+        /// under application data), creating it if needed and deleting every file already in it.
         /// </summary>
         private static string SetupDirectories()
         {
-            string directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "vkc");
+            string directoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"VirtualKeyboard\Layouts");
             if (!Directory.Exists(directoryPath))
             {
                 var dir = Directory.CreateDirectory(directoryPath);

@@ -127,9 +127,9 @@ namespace VirtualKeyboardCreator.Model
         public void Save(string filename, bool isRunTest)
         {
             // A layout id is added to the name unless the name already contains it. For example,
-            // "C:\L\my.xml" with id 1033 becomes "C:\L\my_1033" without its extension. A name that
-            // already contains the id is used unchanged.
-            string finalFileName = filename.Contains(KeyboardLayout.KeyboardLayoutId.ToString()) ? filename : $"{Path.GetDirectoryName(filename) + @"\" + Path.GetFileNameWithoutExtension(filename)}_{KeyboardLayout.KeyboardLayoutId}";
+            // "C:\L\my.xml" with id 1033 becomes "C:\L\my_1033.xml". A name that already contains
+            // the id is used unchanged.
+            string finalFileName = filename.Contains(KeyboardLayout.KeyboardLayoutId.ToString()) ? filename : $"{Path.GetDirectoryName(filename) + @"\" + Path.GetFileNameWithoutExtension(filename)}_{KeyboardLayout.KeyboardLayoutId}{Path.GetExtension(filename)}";
             // The layout is cloned so that rewriting image paths for the file leaves the layout in
             // the editor untouched.
             KeyboardLayout newKeyboardLayout = SaveImagesAndRewriteImageNames(Path.GetDirectoryName(finalFileName), KeyboardLayout.Clone(), isRunTest);
