@@ -18,5 +18,23 @@ namespace VirtualKeyboardCreator.Tests
             Assert.Equal((12d, 34d, 56d, 78d), (clone.Left, clone.Top, clone.Width, clone.Height));
             Assert.Equal("micro.png", clone.Image);
         }
+
+        [Fact]
+        public void SpecialKeysCompareByVirtualKeyAndTypeOnly()
+        {
+            // SendKey tells the language key and the modifiers apart by this rule.
+            Assert.True(new SpecialKey(0, "EN").Equals(Key.LANG));
+            Assert.False(Key.SHIFT.Equals(Key.CTRL));
+            Assert.False(Key.SHIFT == new UnicodeKey((char)16));
+        }
+
+        [Fact]
+        public void EmptyContentIsStoredAsNull()
+        {
+            // RegularKey.Send types the Content only when it is not null.
+            var key = new SpecialKey(27, "Esc") { Content = "" };
+
+            Assert.Null(key.Content);
+        }
     }
 }

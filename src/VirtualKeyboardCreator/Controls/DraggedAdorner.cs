@@ -21,6 +21,7 @@ namespace VirtualKeyboardCreator.Controls
         {
             _adornerLayer = adornerLayer;
             _contentPresenter = new ContentPresenter { Content = dragDropData, ContentTemplate = dragDropTemplate, Opacity = 0.7 };
+            AddVisualChild(_contentPresenter);
             IsHitTestVisible = false;
             _adornerLayer.Add(this);
         }
