@@ -48,10 +48,6 @@ namespace VirtualKeyboardCreator.Helpers {
         /// </summary>
         private static DragDropHelper instance;
 
-        /// <summary>
-        /// Counts drops modulo 2; see PreviewDrop.
-        /// </summary>
-        private int DelayEffectsChanged = 0;
         #endregion
 
         #region Properties
@@ -264,18 +260,7 @@ namespace VirtualKeyboardCreator.Helpers {
                     (_data as VirtualKeyboard.Key).Width = Model.LayoutViewModel.DefaultKeyWidth;
                     (_data as VirtualKeyboard.Key).Height = Model.LayoutViewModel.DefaultKeyHeight;
                 }
-                // Only a drop with the counter at 0 inserts. The counter cycles 0, 1, 0, so every
-                // second PreviewDrop inserts nothing.
-                if (DelayEffectsChanged == 0)
-                {
-                    UiHelper.InsertItemInItemsControl(targetItemsControl, _data, insertionIndex);
-                }
-
-                DelayEffectsChanged++;
-                if (DelayEffectsChanged == 2)
-                {
-                    DelayEffectsChanged = 0;
-                }
+                UiHelper.InsertItemInItemsControl(targetItemsControl, _data, insertionIndex);
             }
             e.Handled = true;
         }
