@@ -584,10 +584,9 @@ namespace VirtualKeyboard
         /// </summary>
         public static Key PRTSCR
         {
-            // This key uses virtual key code 42, not 44.
             get
             {
-                return new SpecialKey(42, "PrtScr");
+                return new SpecialKey(44, "PrtScr");
             }
         }
 

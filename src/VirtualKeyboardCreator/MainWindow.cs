@@ -121,7 +121,7 @@ const LAYOUT layout = {
             // Emits one C initializer per key as {type, code, "content", left, top, width,
             // height}; a null Content becomes an empty string literal. Doubled braces in the
             // format are literal braces.
-            return "\t" + string.Format(@"{{{1}, {2}, ""{0}"", {3}, {4}, {5}, {6}}}", baseCode, type, key.Content ?? "", key.Left, key.Top, key.Width, key.Height);
+            return "\t" + string.Format(@"{{{1}, {0}, ""{2}"", {3}, {4}, {5}, {6}}}", baseCode, type, key.Content ?? "", key.Left, key.Top, key.Width, key.Height);
             
         }
 
