@@ -195,8 +195,8 @@ namespace VirtualKeyboard
         {
             // Create basic layout
             long keyboardLayoutId = (WindowsAPI.GetKeyboardLayout()).ToInt64();
-            Stream baseStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(fileName);
-            Stream extStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VirtualKeyboard.kblayout_function_keys.xml");
+            using Stream baseStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(fileName);
+            using Stream extStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VirtualKeyboard.kblayout_function_keys.xml");
             KeyboardLayout layout = Serializer.Load(baseStream);
 
             // Create function key layout
@@ -231,7 +231,7 @@ namespace VirtualKeyboard
             // compared with the registry value names.
             long keyboardLayoutId = (WindowsAPI.GetKeyboardLayout()).ToInt64() >> 16;
 
-            RegistryKey layoutKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Keyboard Layouts");
+            using RegistryKey layoutKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Keyboard Layouts");
             foreach (string layoutId in layoutKey.GetValueNames())
             {
                 // The registry value names are parsed as hex. A name that is not valid hex throws.

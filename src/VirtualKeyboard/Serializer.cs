@@ -23,15 +23,17 @@ namespace VirtualKeyboard
             bool result = false;
             try
             {
-                // FileMode.Create truncates an existing file, so a failed serialization leaves an
-                // empty or partial file behind.
-                using (FileStream stream = new FileStream(fileName, FileMode.Create,
-                  FileAccess.Write))
+                // The object is serialized into memory first, so a failed serialization leaves an
+                // existing file untouched.
+                using (MemoryStream stream = new MemoryStream())
                 {
                 try
                 {
                 XmlSerializer s = new XmlSerializer(source.GetType());
                 s.Serialize(stream, source);
+                using (FileStream file = new FileStream(fileName, FileMode.Create,
+                  FileAccess.Write))
+                    stream.WriteTo(file);
                 result = true;
                 }
                 catch (InvalidOperationException iex)

@@ -298,9 +298,10 @@ const LAYOUT layout = {
                     if (!file.Contains(layout.KeyboardLayoutId.ToString()))
                     {
                         // Renames a library file to one containing its layout id by saving under
-                        // the new name and then deleting the old file.
-                        var savesfile = Serializer.Save(string.Format(@"{0}\{1}.xml", Path.GetFileNameWithoutExtension(file), layout.KeyboardLayoutId), layout);
-                        File.Delete(file);
+                        // the new name and then deleting the old file once the save succeeded.
+                        var savesfile = Serializer.Save(string.Format(@"{0}\{1}.xml", Path.GetDirectoryName(file), layout.KeyboardLayoutId), layout);
+                        if (savesfile)
+                            File.Delete(file);
                     }
                 }
             }

@@ -26,6 +26,8 @@ namespace VirtualKeyboardCreator.Tests
             Assert.True(new SpecialKey(0, "EN").Equals(Key.LANG));
             Assert.False(Key.SHIFT.Equals(Key.CTRL));
             Assert.False(Key.SHIFT == new UnicodeKey((char)16));
+            // The print-screen key sends VK_SNAPSHOT (44), not VK_PRINT (42).
+            Assert.True(Key.PRTSCR.Equals(new SpecialKey(44, "PrtScr")));
         }
 
         [Fact]

@@ -146,7 +146,7 @@ namespace VirtualKeyboardCreator.Helpers {
             }
             if (peer != null) {
                 scrollProvider = peer.GetPattern(PatternInterface.Scroll) as IScrollProvider;
-                sourceScrollViewer = ((ScrollViewerAutomationPeer)scrollProvider).Owner as ScrollViewer;
+                sourceScrollViewer = (scrollProvider as ScrollViewerAutomationPeer)?.Owner as ScrollViewer;
             }
             // Get the dragged ListViewItem
             var draggedControl = e.OriginalSource as FrameworkElement;

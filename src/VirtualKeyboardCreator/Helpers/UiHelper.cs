@@ -117,9 +117,9 @@ namespace VirtualKeyboardCreator.Helpers
 				return;
 			try
 			{
-				// With the default shell execution the URL opens in the system's default handler;
+				// With shell execution the URL opens in the system's default handler;
 				// start failures are ignored.
-				Process.Start(new ProcessStartInfo(url));
+				Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 			}
 			catch
 			{
@@ -131,9 +131,10 @@ namespace VirtualKeyboardCreator.Helpers
 		{
 			if (itemsControl is null)
 				return;
-			// Every item needs a generated container here, which virtualized lists may not have.
+			// Items without a generated container, as in virtualized lists, are skipped.
 			foreach (object? item in itemsControl.Items)
-				((FrameworkElement)itemsControl.ItemContainerGenerator.ContainerFromItem(item)).DataContext = null;
+				if (itemsControl.ItemContainerGenerator.ContainerFromItem(item) is FrameworkElement container)
+					container.DataContext = null;
 		}
 
 		public static T? FindAncestor<T>(DependencyObject? current) where T : DependencyObject
@@ -347,7 +348,7 @@ namespace VirtualKeyboardCreator.Helpers
 			List<int> results = new();
 			// Each removal shifts later items, so indices are relative to the list after earlier
 			// removals: items at 2 and 3 give [2, 2].
-			foreach (object? itemToRemove in itemsToRemove)
+			foreach (object? itemToRemove in itemsToRemove ?? Enumerable.Empty<object>())
 				results.Add(RemoveItemFromItemsControl(itemsControl, itemToRemove));
 			return results.ToArray();
 		}

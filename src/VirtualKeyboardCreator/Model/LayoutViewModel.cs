@@ -90,6 +90,8 @@ namespace VirtualKeyboardCreator.Model
             get => currentKey;
             set
             {
+                if (currentKey is not null)
+                    currentKey.PropertyChanged -= CurrentKey_PropertyChanged;
                 currentKey = value;
                 OnPropertyChanged(nameof(CurrentKey));
 
@@ -138,9 +140,11 @@ namespace VirtualKeyboardCreator.Model
 
         public void Open(string filename)
         {
-            KeyboardLayout = Serializer.Load(filename);
-
-            KeyboardLayout.PropertyChanged += KL_PropertyChanged;
+            // A file that does not load as a layout leaves the current layout in place.
+            KeyboardLayout layout = Serializer.Load(filename);
+            if (layout is null)
+                return;
+            KeyboardLayout = layout;
 
             string localCachePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"VirtualKeyboardCreator\LocalCache");
             // Images next to the opened file are copied into a per-user cache under AppData.
@@ -174,7 +178,7 @@ namespace VirtualKeyboardCreator.Model
             if (keysToCopy is not null && KeyboardLayout is not null)
                 foreach (var k in keysToCopy)
                 {
-                    KeyboardLayout.Keys.Add(k);
+                    KeyboardLayout.Keys.Add(k.Clone() as Key);
                 }
         }
         public void Delete()
@@ -338,15 +342,9 @@ namespace VirtualKeyboardCreator.Model
                 {
                     xmin = selected.Min(k => k.Left);
                     ymin = selected.Min(k => k.Top);
-                    xmax = selected.Max(k => k.Left);
-                    // Right edge of the selection: the largest Left plus the widest key among
-                    // those sharing that Left. For example, keys at Left 10 (Width 40) and Left 60
-                    // (Widths 30 and 50) give xmax = 60 + 50 = 110 and width 100.
-                    xmax = xmax + selected.Where(k => k.Left.Equals(xmax)).Max(k => k.Width);
-                    ymax = selected.Max(k => k.Top);
-                    // The bottom edge is found the same way from the largest Top and the tallest
-                    // key at that Top.
-                    ymax = ymax + selected.Where(k => k.Top.Equals(ymax)).Max(k => k.Height);
+                    // The right and bottom edges are the largest key edges in the selection.
+                    xmax = selected.Max(k => k.Left + k.Width);
+                    ymax = selected.Max(k => k.Top + k.Height);
                     rect = new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
                 }
             }
